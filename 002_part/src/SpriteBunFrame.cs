@@ -1,0 +1,54 @@
+using UnityEngine;
+
+public class SpriteBunFrame : MonoBehaviour 
+{
+	private Color baseColorFrame;
+	private Color baseColorBoard;
+
+	private tk2dSprite myBoard;
+	private tk2dSprite myFrame;
+
+	// Use this for initialization
+	void Start () 
+	{
+		if(null == myFrame)
+		{
+			myFrame = this.gameObject.GetComponent<tk2dSprite>();
+		}
+		baseColorFrame = myFrame.color;
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+		if(null == myBoard)
+		{
+			// The board child is looked up every frame until found, so a board added after Start
+			// is still picked up once and its colour captured.
+			Transform tt = this.gameObject.transform.Find("SpriteBunBoard");
+			if(null != tt)
+			{
+				myBoard = tt.GetComponent<tk2dSprite>();
+				baseColorBoard = myBoard.color;
+			}
+		}
+	}
+
+	public void SetBackground(bool isSet)
+	{
+		string spriteName = "bun_empty";
+		if(isSet)
+		{
+			spriteName = "tips_bun_2";
+		}
+		myFrame.SwitchCollectionAndSprite(myFrame.collection, myFrame.GetSpriteIdByName(spriteName));
+		myFrame.color = new Color(255f, 255f, 255f, 255f);
+	}
+
+	public void SetEmpty()
+	{
+		// After this, SetBackground will throw until myFrame is assigned again, since Start is not
+		// rerun.
+		myFrame = null;
+	}
+}
