@@ -12,7 +12,6 @@ public class iTween : MonoBehaviour
 	public enum LoopType { none }
 
 	private Vector3[] path;
-	private bool scaling;
 	private Vector3 scaleFrom;
 	private Vector3 scaleTo;
 	private float duration;
@@ -32,7 +31,6 @@ public class iTween : MonoBehaviour
 	{
 		Hashtable keys = new Hashtable(args, StringComparer.OrdinalIgnoreCase);
 		iTween tween = Launch(target, keys);
-		tween.scaling = true;
 		tween.scaleFrom = target.transform.localScale;
 		tween.scaleTo = (Vector3)keys["scale"];
 	}
@@ -53,7 +51,7 @@ public class iTween : MonoBehaviour
 		elapsed += Time.deltaTime;
 		float t = duration > 0f ? Math.Min(1f, elapsed / duration) : 1f;
 		float eased = ease == EaseType.easeInCubic ? t * t * t : (float)Math.Sin(t * Math.PI / 2);
-		if (scaling) {
+		if (path == null) {
 			transform.localScale = scaleFrom + (scaleTo - scaleFrom) * eased;
 		}
 		else {
