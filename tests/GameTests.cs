@@ -169,6 +169,8 @@ public class GameTests
 	{
 		NewLevel();
 		GuiDrag bomb = GameObject.Find("bomb").GetComponent<GuiDrag>();
+		// A frame set empty still lights.
+		Cell(0, 0).Frame.SetEmpty();
 		bomb.OnTouchBun(Cell(1, 1).Bun.gameObject, GuiDrag.PHASE_START);
 		Assert.Equal(9, Board().Count(Lit));
 		bomb.OnTouchBun(Cell(7, 0).Bun.gameObject, GuiDrag.PHASE_DOWN);
@@ -237,6 +239,20 @@ public class GameTests
 		Assert.Equal(19, Cleared());
 		Assert.Equal(1, BunTableController.Instance.targetProgress["Pet"]);
 		Assert.Equal(PlayStatus.Play, LoadingController.gameStatus.playStatus);
+
+		// On a level six columns wide the sweep ends at column 5.
+		string level = Path.Combine(AppContext.BaseDirectory, "Resources", "level.txt");
+		string text = File.ReadAllText(level);
+		File.WriteAllLines(level, text.Trim().Split('\n').Select(l => string.Join(" ", l.Split(' ', StringSplitOptions.RemoveEmptyEntries).Take(6))));
+		try {
+			NewLevel();
+			Player.Command("tap 0 1");
+			Assert.Equal(PlayStatus.Play, LoadingController.gameStatus.playStatus);
+			Assert.Equal(13, Cleared());
+		}
+		finally {
+			File.WriteAllText(level, text);
+		}
 	}
 
 	[Fact]

@@ -590,9 +590,9 @@ public class SpriteBun : MonoBehaviour
 		Status = BunStatus.Died;
 		SetBunImage();
 		
-		// Columns 0 and 7 are hard-coded as the row ends, so the sweep assumes an 8-column board.
+		// The sweep runs from column 0 to the board's last column.
 		GridCell starCell = BunTableController.Instance.GetGridCellByXY(0,Y);
-		GridCell endCell = BunTableController.Instance.GetGridCellByXY(7,Y);
+		GridCell endCell = BunTableController.Instance.GetGridCellByXY(LoadingController.gameSize.columns-1,Y);
 		Vector3 startVector = starCell.Bun.transform.position;
 		Vector3 endVector = endCell.Bun.transform.position;
 		
@@ -623,7 +623,7 @@ public class SpriteBun : MonoBehaviour
 		
 		// A second sweep runs right to left on row Y-1. It is skipped when that cell lookup
 		// returns null.
-		GridCell startCellRight = BunTableController.Instance.GetGridCellByXY(7,Y-1);
+		GridCell startCellRight = BunTableController.Instance.GetGridCellByXY(LoadingController.gameSize.columns-1,Y-1);
 		GridCell endCellRight = BunTableController.Instance.GetGridCellByXY(0,Y-1);
 		
 		if ( startCellRight!=null ) {
@@ -726,6 +726,7 @@ public class SpriteBun : MonoBehaviour
 		GameObject effeft = (GameObject.Instantiate(Resources.Load( colorName ) as GameObject)) as GameObject;
 		effeft.transform.position = this.transform.position;
 		effeft.SetActive(true);
+		Destroy(effeft, Const.TimeEffectDestoryDelay);
 		
 	}
 	
@@ -835,6 +836,7 @@ public class SpriteBun : MonoBehaviour
 			blastDied.transform.position += effectOffset;
 			blastDied.transform.localScale = scale;
 			blastDied.SetActive(true);
+			Destroy(blastDied, Const.TimeEffectDestoryDelay);
 		}
 		if(Type.Effect == BunEffect.Cage || Type.Effect == BunEffect.Wood )
 		{
@@ -876,6 +878,7 @@ public class SpriteBun : MonoBehaviour
 			blastDied.transform.position += effectOffset;
 			blastDied.transform.localScale = scale;
 			blastDied.SetActive(true);
+			Destroy(blastDied, Const.TimeEffectDestoryDelay);
 			
 			// Count is written back unchanged. The counter is lowered elsewhere, so this only
 			// redraws the number until it reaches 0.

@@ -41,14 +41,17 @@ public class SpriteBunFrame : MonoBehaviour
 		{
 			spriteName = "tips_bun_2";
 		}
+		if(null == myFrame)
+		{
+			myFrame = this.gameObject.GetComponent<tk2dSprite>();
+		}
 		myFrame.SwitchCollectionAndSprite(myFrame.collection, myFrame.GetSpriteIdByName(spriteName));
-		myFrame.color = new Color(255f, 255f, 255f, 255f);
+		myFrame.color = isSet ? new Color(1f, 1f, 1f, 1f) : baseColorFrame;
 	}
 
 	public void SetEmpty()
 	{
-		// After this, SetBackground will throw until myFrame is assigned again, since Start is not
-		// rerun.
+		// SetBackground looks the sprite up again.
 		myFrame = null;
 	}
 }
