@@ -32,9 +32,12 @@ public class ShowFPS : UnityEngine.MonoBehaviour
 	{
 		timeLeft -= UnityEngine.Time.deltaTime;
 		// Each sample is timeScale divided by frame time, e.g. timeScale 1 at 0.02 s adds 50; the
-		// text shows the mean.
-		accum += (UnityEngine.Time.timeScale / UnityEngine.Time.deltaTime);
-		frames++;
+		// text shows the mean. A paused frame (no frame time) gives no sample.
+		if (UnityEngine.Time.deltaTime > ((float)(0f)))
+		{
+			accum += (UnityEngine.Time.timeScale / UnityEngine.Time.deltaTime);
+			frames++;
+		}
 		// Refresh when the half-second window runs out.
 		if (!(timeLeft > ((float)(0f))))
 		{
