@@ -1,8 +1,7 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 [Serializable]
-public class DelayDestroy : UnityEngine.MonoBehaviour
+public class DelayDestroy : MonoBehaviour
 {
 	/// <summary>
 	/// All members are empty, so adding this component has no effect.

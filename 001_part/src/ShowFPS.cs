@@ -1,8 +1,7 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 [Serializable]
-public class ShowFPS : UnityEngine.MonoBehaviour
+public class ShowFPS : MonoBehaviour
 {
 	public float updateFpsInterval;
 
@@ -14,13 +13,13 @@ public class ShowFPS : UnityEngine.MonoBehaviour
 
 	public ShowFPS()
 	{
-		updateFpsInterval = ((float)(0.5f));
+		updateFpsInterval = 0.5f;
 	}
 
 	public virtual void Awake()
 	{
 		// Caps rendering at 60 frames per second before Start runs.
-		UnityEngine.Application.targetFrameRate = 60;
+		Application.targetFrameRate = 60;
 	}
 
 	public virtual void Start()
@@ -30,21 +29,21 @@ public class ShowFPS : UnityEngine.MonoBehaviour
 
 	public virtual void Update()
 	{
-		timeLeft -= UnityEngine.Time.deltaTime;
+		timeLeft -= Time.deltaTime;
 		// Each sample is timeScale divided by frame time, e.g. timeScale 1 at 0.02 s adds 50; the
 		// text shows the mean. A paused frame (no frame time) gives no sample.
-		if (UnityEngine.Time.deltaTime > ((float)(0f)))
+		if (Time.deltaTime > 0f)
 		{
-			accum += (UnityEngine.Time.timeScale / UnityEngine.Time.deltaTime);
+			accum += (Time.timeScale / Time.deltaTime);
 			frames++;
 		}
 		// Refresh when the half-second window runs out.
-		if (!(timeLeft > ((float)(0f))))
+		if (!(timeLeft > 0f))
 		{
-			((Component)this).gameObject.guiText.text = RuntimeServices.op_Addition("FPS ", (accum / frames).ToString("f2"));
+			gameObject.guiText.text = "FPS " + (accum / frames).ToString("f2");
 			timeLeft = updateFpsInterval;
-			accum = ((int)(0));
-			frames = ((int)(0));
+			accum = 0;
+			frames = 0;
 		}
 	}
 
