@@ -28,8 +28,8 @@ public class CreateLIZi : MonoBehaviour
         {
             if (GameLevelController.isFirstStart)
             {
-                GameObject go0 = (GameObject)GameObject.Instantiate(tx1, this.transform.position, this.transform.rotation);
-                GameObject go1 = (GameObject)GameObject.Instantiate(tx2, this.transform.position - new Vector3(0, 0, 0), this.transform.rotation);
+                GameObject.Instantiate(tx1, this.transform.position, this.transform.rotation);
+                GameObject.Instantiate(tx2, this.transform.position - new Vector3(0, 0, 0), this.transform.rotation);
                 GameLevelController.isFirstStart = false;
             }
         }
@@ -37,8 +37,8 @@ public class CreateLIZi : MonoBehaviour
         {
             if (GameLevelController.isSecondStart)
             {
-                GameObject go0 = (GameObject)GameObject.Instantiate(tx1, this.transform.position, this.transform.rotation);
-                GameObject go1 = (GameObject)GameObject.Instantiate(tx2, this.transform.position - new Vector3(0, 0, 0), this.transform.rotation);
+                GameObject.Instantiate(tx1, this.transform.position, this.transform.rotation);
+                GameObject.Instantiate(tx2, this.transform.position - new Vector3(0, 0, 0), this.transform.rotation);
                 GameLevelController.isSecondStart = false;
             }
         }
@@ -48,8 +48,8 @@ public class CreateLIZi : MonoBehaviour
             {
                 // The right spawner nudges tx1 0.03 toward the camera on z, presumably so it draws
                 // in front of tx2.
-                GameObject go0 = (GameObject)GameObject.Instantiate(tx1, this.transform.position + new Vector3(0, 0, -0.03f), this.transform.rotation);
-                GameObject go1 = (GameObject)GameObject.Instantiate(tx2, this.transform.position - new Vector3(0, 0, 0), this.transform.rotation);
+                GameObject.Instantiate(tx1, this.transform.position + new Vector3(0, 0, -0.03f), this.transform.rotation);
+                GameObject.Instantiate(tx2, this.transform.position - new Vector3(0, 0, 0), this.transform.rotation);
                 GameLevelController.isThriedStart = false;
             }
         }

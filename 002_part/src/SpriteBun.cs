@@ -137,7 +137,7 @@ public class SpriteBun : MonoBehaviour
 		 isCanPanduan = false ;
 		
 		if ( null==collider ) {
-			BoxCollider bc = this.gameObject.AddComponent< BoxCollider >() as BoxCollider;
+			BoxCollider bc = this.gameObject.AddComponent< BoxCollider >();
 			Vector3 ve = bc.extents;
 			ve.x *= 160.525f;
 			ve.y = ve.x;
@@ -614,7 +614,7 @@ public class SpriteBun : MonoBehaviour
 		Vector3 vector = new Vector3 (20f,20f,20f);
 		
 		
-		GameObject effeftLeft = (GameObject.Instantiate(Resources.Load( "mask ball 17") as GameObject)) as GameObject;
+		GameObject effeftLeft = GameObject.Instantiate(Resources.Load( "mask ball 17")) as GameObject;
 		effeftLeft.transform.position = startVector;
 				
 		effeftLeft.transform.localScale = vector;
@@ -633,7 +633,7 @@ public class SpriteBun : MonoBehaviour
 		startVectorRight = new Vector3(startVectorRight.x+(20f),startVectorRight.y-(20f),startVector.z);
 		endVectorRight = new Vector3(endVectorRight.x+(20f),endVectorRight.y-(20f),endVector.z);
 		
-		GameObject effeftRight = (GameObject.Instantiate(Resources.Load( "mask ball 17") as GameObject)) as GameObject;
+		GameObject effeftRight = GameObject.Instantiate(Resources.Load( "mask ball 17")) as GameObject;
 			effeftRight.transform.position = startVectorRight;
 			effeftRight.transform.position += rightTopOffset;
 			effeftRight.transform.localScale = vector;
@@ -723,7 +723,7 @@ public class SpriteBun : MonoBehaviour
 		BunTableController.Instance.PlayGrowing();
 		// 产生特效
 		string colorName = "GrowBomb";
-		GameObject effeft = (GameObject.Instantiate(Resources.Load( colorName ) as GameObject)) as GameObject;
+		GameObject effeft = GameObject.Instantiate(Resources.Load( colorName )) as GameObject;
 		effeft.transform.position = this.transform.position;
 		effeft.SetActive(true);
 		Destroy(effeft, Const.TimeEffectDestoryDelay);
@@ -831,7 +831,7 @@ public class SpriteBun : MonoBehaviour
 			scale = new Vector3(4f,4f,4f);
 			
 			string fileAddress = "Explosion_Snow";
-			GameObject blastDied = (GameObject.Instantiate(Resources.Load( fileAddress ) as GameObject)) as GameObject;
+			GameObject blastDied = GameObject.Instantiate(Resources.Load( fileAddress )) as GameObject;
 			blastDied.transform.position = transform.position;
 			blastDied.transform.position += effectOffset;
 			blastDied.transform.localScale = scale;
@@ -873,7 +873,7 @@ public class SpriteBun : MonoBehaviour
 			scale = new Vector3(4f,4f,4f);
 			
 			string fileAddress = "Explosion_Snow";
-			GameObject blastDied = (GameObject.Instantiate(Resources.Load( fileAddress ) as GameObject)) as GameObject;
+			GameObject blastDied = GameObject.Instantiate(Resources.Load( fileAddress )) as GameObject;
 			blastDied.transform.position = transform.position;
 			blastDied.transform.position += effectOffset;
 			blastDied.transform.localScale = scale;
@@ -914,7 +914,7 @@ public class SpriteBun : MonoBehaviour
 					Status = BunStatus.Yes;
 					
 					string fileAddress = "Explosion_Snow";
-					GameObject blastDied = (GameObject.Instantiate(Resources.Load( fileAddress ) as GameObject)) as GameObject;
+					GameObject blastDied = GameObject.Instantiate(Resources.Load( fileAddress )) as GameObject;
 					blastDied.transform.position = transform.position;
 					blastDied.SetActive(true);
 					Destroy(blastDied, Const.TimeEffectDestoryDelay);
@@ -1370,7 +1370,7 @@ public class SpriteBun : MonoBehaviour
 			}
 			
 		}
-		GameObject blastDied = (GameObject.Instantiate(Resources.Load( fileAddress ) as GameObject)) as GameObject;
+		GameObject blastDied = GameObject.Instantiate(Resources.Load( fileAddress )) as GameObject;
 		blastDied.transform.position = bun.transform.position;
 		blastDied.transform.position += effectOffset;
 		blastDied.transform.localScale = scale2;

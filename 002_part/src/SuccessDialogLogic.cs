@@ -15,7 +15,7 @@ public class SuccessDialogLogic : MonoBehaviour {
 	void Awake () {
         // Scaling by 0.0001 hides each part while keeping its proportions, so it can later be
         // scaled back up; every referenced object must be assigned or Awake throws.
-        starLabel.gameObject.transform.localScale = starLabel.gameObject.transform.localScale * 0.0001f; ;
+        starLabel.gameObject.transform.localScale = starLabel.gameObject.transform.localScale * 0.0001f;
         starText.gameObject.transform.localScale = starText.gameObject.transform.localScale * 0.0001f;
         coinLabel.gameObject.transform.localScale = coinLabel.gameObject.transform.localScale * 0.0001f;
         coinText.gameObject.transform.localScale = coinText.gameObject.transform.localScale * 0.0001f;
