@@ -599,16 +599,16 @@ public class SpriteBun : MonoBehaviour
 		startVector = new Vector3(startVector.x-(20f),startVector.y-(20f),startVector.z);
 		endVector = new Vector3(endVector.x-(20f),endVector.y-(20f),endVector.z);
 		
-		float xx1 = BunTableController.Instance.GetGridCellByXY(0, rowIndex).Bun.transform.position.x ;
-		float xx2 = BunTableController.Instance.GetGridCellByXY(1, rowIndex).Bun.transform.position.x ;
+		float firstColumnX = BunTableController.Instance.GetGridCellByXY(0, rowIndex).Bun.transform.position.x ;
+		float secondColumnX = BunTableController.Instance.GetGridCellByXY(1, rowIndex).Bun.transform.position.x ;
 		
 		// Half the gap between two neighbouring columns in the current row. For example, cells at
 		// x=0 and x=80 give 40, used as the corner offset of the right-hand sweep.
-		float xxx = Mathf.Abs((xx1-xx2)/2);
+		float halfColumnGap = Mathf.Abs((firstColumnX-secondColumnX)/2);
 		
 		
-		Vector3 leftTopOffset = new Vector3 (-(xxx),(xxx),-5f);
-		Vector3 rightTopOffset = new Vector3 (xxx,(xxx),-5f);
+		Vector3 leftTopOffset = new Vector3 (-(halfColumnGap),(halfColumnGap),-5f);
+		Vector3 rightTopOffset = new Vector3 (halfColumnGap,(halfColumnGap),-5f);
 
 		
 		Vector3 vector = new Vector3 (20f,20f,20f);
@@ -722,8 +722,8 @@ public class SpriteBun : MonoBehaviour
 		// 音效
 		BunTableController.Instance.PlayGrowing();
 		// 产生特效
-		string colorName = "GrowBomb";
-		GameObject effeft = GameObject.Instantiate(Resources.Load( colorName )) as GameObject;
+		string fileAddress = "GrowBomb";
+		GameObject effeft = GameObject.Instantiate(Resources.Load( fileAddress )) as GameObject;
 		effeft.transform.position = this.transform.position;
 		effeft.SetActive(true);
 		Destroy(effeft, Const.TimeEffectDestoryDelay);
@@ -758,14 +758,14 @@ public class SpriteBun : MonoBehaviour
 	#endregion
 	
 	
-	#region --- OnBunHouse ---
+	#region --- OnBunYes ---
 
 	public void OnBunYes()
 	{
 		// Moves used so far: Total minus Rest. Bugs only spread after more than one move.
-		int currentScore = LoadingController.gameTarget.Total - LoadingController.gameTarget.Rest;
+		int usedMoves = LoadingController.gameTarget.Total - LoadingController.gameTarget.Rest;
 
-				if( Type.Effect == BunEffect.Bug   && currentScore>1) {
+				if( Type.Effect == BunEffect.Bug   && usedMoves>1) {
 					
 					print (isOK) ;
 					
@@ -819,7 +819,7 @@ public class SpriteBun : MonoBehaviour
 	#endregion
 	
 	
-	#region --- OnBunFuzy ---
+	#region --- OnBunCageUnlock ---
 
 	public void OnBunCageUnlock()
 	{
@@ -1286,7 +1286,7 @@ public class SpriteBun : MonoBehaviour
 		string fileAddress = string.Empty;
 		Vector3 effectOffset = new Vector3(0f,0f,-2f);
 		// Defaults to this tile's scale even when bun is a neighbour.
-		Vector3 scale2 = transform.localScale;
+		Vector3 effectScale = transform.localScale;
 		
 		fileAddress = "Explosion_Snow";
 		
@@ -1294,31 +1294,31 @@ public class SpriteBun : MonoBehaviour
 		{
 			fileAddress = "Bomb 1";
 			effectOffset += new Vector3(0f,0f,-25f);
-			scale2 = new Vector3(80f,80f,80f);
+			effectScale = new Vector3(80f,80f,80f);
 		}
 		if(bun.Type.Effect == BunEffect.Cross)
 		{
 			fileAddress = "BigCrossThunder";
 			effectOffset += new Vector3(0f,0f,-25f);
-			scale2 = new Vector3(3f,3f,3f);
+			effectScale = new Vector3(3f,3f,3f);
 		}
 		if(bun.Type.Effect == BunEffect.Brid)
 		{
 			fileAddress = "BigVertical";
 			effectOffset += new Vector3(0f,0f,0f);
-			scale2 = new Vector3(3f,3f,3f);
+			effectScale = new Vector3(3f,3f,3f);
 		}
 		if(bun.Type.Effect == BunEffect.Counter || bun.Type.Effect == BunEffect.Wood || bun.Type.Effect == BunEffect.Cage)
 		{
 			
 			fileAddress = "Explosion_Snow";
 			effectOffset += new Vector3(0f,0f,-10f);
-			scale2 = new Vector3(1f,1f,1f);
+			effectScale = new Vector3(1f,1f,1f);
 		}
 		if ( bun.Type.Effect==BunEffect.Colour ){
 			
 			effectOffset += new Vector3(0f,0f,-5f);
-			scale2 = new Vector3(4f,4f,4f);
+			effectScale = new Vector3(4f,4f,4f);
 		switch (bun.Type.Set){
 				case BunType.Blue:
 				fileAddress = "Ballon";
@@ -1373,7 +1373,7 @@ public class SpriteBun : MonoBehaviour
 		GameObject blastDied = GameObject.Instantiate(Resources.Load( fileAddress )) as GameObject;
 		blastDied.transform.position = bun.transform.position;
 		blastDied.transform.position += effectOffset;
-		blastDied.transform.localScale = scale2;
+		blastDied.transform.localScale = effectScale;
 		blastDied.SetActive(true);
 		Destroy(blastDied, Const.TimeEffectDestoryDelay);
 		

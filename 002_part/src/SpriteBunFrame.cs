@@ -25,10 +25,10 @@ public class SpriteBunFrame : MonoBehaviour
 		{
 			// The board child is looked up every frame until found, so a board added after Start
 			// is still picked up once and its colour captured.
-			Transform tt = this.gameObject.transform.Find("SpriteBunBoard");
-			if(null != tt)
+			Transform boardTransform = this.gameObject.transform.Find("SpriteBunBoard");
+			if(null != boardTransform)
 			{
-				myBoard = tt.GetComponent<tk2dSprite>();
+				myBoard = boardTransform.GetComponent<tk2dSprite>();
 				baseColorBoard = myBoard.color;
 			}
 		}

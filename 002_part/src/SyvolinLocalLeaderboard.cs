@@ -320,10 +320,10 @@ public class SyvolinLocalLeaderboard
 	{
 		// Called from both constructors before the list is used; if the file is missing or corrupt
 		// the error is logged and the list keeps its previous value.
-		string myList = EasySave.loadString (shortFileName);
+		string savedText = EasySave.loadString (shortFileName);
 
 		try {
-            MyList = (List<LeaderboardItemRecord>)DeserializeObject(myList);
+            MyList = (List<LeaderboardItemRecord>)DeserializeObject(savedText);
 		} catch (Exception e) {
 			Debug.LogError (e.Message);
 			return false;

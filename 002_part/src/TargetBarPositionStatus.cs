@@ -20,8 +20,8 @@ public class TargetBarPositionStatus : MonoBehaviour
 
 		// Once the target panel's animation stops, the flag latches and the tutorial hand may
 		// show; while it plays the hand stays hidden.
-		Animation cont = panelTarget.GetComponent<Animation>();
-		if(!cont.isPlaying)
+		Animation barAnimation = panelTarget.GetComponent<Animation>();
+		if(!barAnimation.isPlaying)
 		{
 			LoadingController.isTargetBarShow = true;
 			print ("0101");
