@@ -8,7 +8,7 @@ using Xunit;
 // The game keeps static state: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test plays the player's own scene (player/Program.cs) on the level in 002_part/Resources/level.txt,
+// Each test plays the player's own scene (player/Program.cs) on the level in Resources/level.txt,
 // where row 0 is the bottom row.
 public class GameTests
 {
